@@ -17,7 +17,7 @@ public static class Host
     /// <summary>
     /// Frames of each state before max, for every model's SpriteAnimator.
     /// </summary>
-    public static readonly int[] FrameCount = { 2, 4, 2, 3, 1, 3 };
+    private static readonly int[] FrameCount = { 2, 4, 2, 3, 1, 3 };
 
     public static void Main()
     {

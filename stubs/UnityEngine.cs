@@ -123,11 +123,6 @@ namespace UnityEngine
             get { return (Transform)m_components[0]; }
         }
 
-        public bool activeSelf
-        {
-            get { return m_active; }
-        }
-
         public bool activeInHierarchy
         {
             get { return m_active && (transform.parent == null || transform.parent.gameObject.activeInHierarchy); }
@@ -233,11 +228,6 @@ namespace UnityEngine
         public T GetComponent<T>()
         {
             return m_gameObject.GetComponent<T>();
-        }
-
-        public T GetComponentInChildren<T>()
-        {
-            return m_gameObject.GetComponentInChildren<T>();
         }
 
         public T[] GetComponentsInChildren<T>()
@@ -406,11 +396,7 @@ namespace UnityEngine
         public static void Clear()
         {
             s_playing = false;
-            foreach (var go in Objects())
-            {
-                Object.Destroy(go);
-            }
-            s_scene.Clear();
+            s_scene.ToList().ForEach(Object.Destroy);
             Resources.s_assets.Clear();
             s_touching.Clear();
             Input.s_axes.Clear();

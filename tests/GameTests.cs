@@ -73,7 +73,7 @@ public class GameTests
         Input.SetAxis("Horizontal", Math.Sign(target - Player.position.x));
         Host.Run(Math.Abs(target - Player.position.x) / m_game.PlayerSpeed);
         Input.SetAxis("Horizontal", 0);
-        var part = pair.GetComponentInChildren<BoxCollider>();
+        var part = pair.gameObject.GetComponentInChildren<BoxCollider>();
         for (var i = 0; i < 600 && part.enabled; i++)
         {
             Host.Run(Host.Frame);
@@ -88,7 +88,7 @@ public class GameTests
         Launch(7);
         Assert.Equal("7", TextOf("Canvas/Splash/best/best"));
         Assert.Contains("AudioSource back", Engine.Played);
-        Assert.Equal(20, Engine.Objects().Count(g => g.GetComponent<Monster>() != null && !g.activeSelf));
+        Assert.Equal(20, Engine.Objects().Count(g => g.GetComponent<Monster>() != null && !g.activeInHierarchy));
         Assert.Equal(new Vector3(0, 0, -2), Player.position);
     }
 
@@ -99,10 +99,10 @@ public class GameTests
         var splash = Find("Canvas/Splash");
         StartRun();
         Host.Run(0.25f);
-        Assert.True(splash.activeSelf);
+        Assert.True(splash.activeInHierarchy);
         Assert.InRange(splash.transform.localScale.x, 0.45f, 0.55f);
         Host.Run(0.3f);
-        Assert.False(splash.activeSelf);
+        Assert.False(splash.activeInHierarchy);
         Assert.Equal(Vector3.one, splash.transform.localScale);
         Assert.Equal(0, m_game.CurScore);
         Assert.False(m_game.IsDone);
@@ -114,9 +114,9 @@ public class GameTests
     {
         Launch();
         Click("Canvas/Splash/btn_help");
-        Assert.True(Find("Canvas/pn_help").activeSelf);
+        Assert.True(Find("Canvas/pn_help").activeInHierarchy);
         Click("Canvas/pn_help");
-        Assert.False(Find("Canvas/pn_help").activeSelf);
+        Assert.False(Find("Canvas/pn_help").activeInHierarchy);
     }
 
     [Fact]
@@ -162,7 +162,7 @@ public class GameTests
         Assert.True(pair.GetComponent<Animator>().enabled);
         Assert.All(pair.GetComponentsInChildren<SpriteAnimator>(), a => Assert.Equal(SpriteAnimator.State.hitdown0, a.CurState));
         Host.Run(0.1f);
-        Assert.False(pair.gameObject.activeSelf);
+        Assert.False(pair.gameObject.activeInHierarchy);
         Assert.False(m_game.IsDone);
     }
 
@@ -175,7 +175,7 @@ public class GameTests
         StartRun();
         var pair = Meet(offset);
         Assert.True(m_game.IsDone);
-        Assert.True(Find("Canvas/Panel/pn_fail").activeSelf);
+        Assert.True(Find("Canvas/Panel/pn_fail").activeInHierarchy);
         Assert.All(pair.GetComponentsInChildren<SpriteAnimator>(), a => Assert.Equal(reaction, a.CurState));
     }
 
@@ -205,9 +205,9 @@ public class GameTests
         Assert.Equal("5", TextOf("Canvas/Panel/pn_fail/score_back"));
         Assert.Equal("5", TextOf("Canvas/Panel/pn_fail/best/best"));
         Assert.Equal("best=5", File.ReadAllText(m_prefs).Trim());
-        Assert.True(Find("Canvas/Panel/pn_fail/new_record").activeSelf);
-        Assert.True(Find("Canvas/Panel/pn_fail/btn_showad").activeSelf);
-        Assert.False(Find("Canvas/Panel/btn_pause").activeSelf);
+        Assert.True(Find("Canvas/Panel/pn_fail/new_record").activeInHierarchy);
+        Assert.True(Find("Canvas/Panel/pn_fail/btn_showad").activeInHierarchy);
+        Assert.False(Find("Canvas/Panel/btn_pause").activeInHierarchy);
         Assert.Contains("ParticleSystem ps_celibrate", Engine.Played);
         Assert.Contains("AudioSource woding", Engine.Played);
         Assert.Equal(0, GameObject.Find("/art/ground").GetComponent<Animator>().speed);
@@ -220,7 +220,7 @@ public class GameTests
         StartRun();
         m_game.CurScore = 5;
         Meet(1.2f);
-        Assert.False(Find("Canvas/Panel/pn_fail/new_record").activeSelf);
+        Assert.False(Find("Canvas/Panel/pn_fail/new_record").activeInHierarchy);
         Assert.DoesNotContain("ParticleSystem ps_celibrate", Engine.Played);
     }
 
@@ -234,13 +234,13 @@ public class GameTests
         Click("Canvas/Panel/pn_fail/btn_showad");
         Meet(1.2f);
         Click("Canvas/Panel/pn_fail/btn_restart");
-        Assert.False(Find("Canvas/Panel/pn_fail").activeSelf);
+        Assert.False(Find("Canvas/Panel/pn_fail").activeInHierarchy);
         Assert.False(m_game.IsDone);
         Assert.Equal(0, m_game.CurScore);
         Assert.Equal(10, m_game.SpawnSpeed);
         Assert.Equal(new Vector3(0, 0, -2), Player.position);
         Meet(1.2f);
-        Assert.True(Find("Canvas/Panel/pn_fail/btn_showad").activeSelf);
+        Assert.True(Find("Canvas/Panel/pn_fail/btn_showad").activeInHierarchy);
     }
 
     [Fact]
@@ -252,13 +252,13 @@ public class GameTests
         Meet(1.2f);
         var x = Player.position.x;
         Click("Canvas/Panel/pn_fail/btn_showad");
-        Assert.False(Find("Canvas/Panel/pn_fail").activeSelf);
+        Assert.False(Find("Canvas/Panel/pn_fail").activeInHierarchy);
         Assert.False(m_game.IsDone);
         Assert.Equal(3, m_game.CurScore);
         Assert.Equal(x, Player.position.x);
         Meet(1.2f);
         Assert.True(m_game.IsDone);
-        Assert.False(Find("Canvas/Panel/pn_fail/btn_showad").activeSelf);
+        Assert.False(Find("Canvas/Panel/pn_fail/btn_showad").activeInHierarchy);
     }
 
     [Fact]
@@ -268,9 +268,9 @@ public class GameTests
         StartRun();
         Host.Run(3.2f);
         var pair = Assert.Single(Active<Monster>()).transform;
-        var render = pair.GetComponentInChildren<SpriteRenderer>();
+        var render = pair.gameObject.GetComponentInChildren<SpriteRenderer>();
         Click("Canvas/Panel/btn_pause");
-        Assert.True(Find("Canvas/Panel/pn_pause").activeSelf);
+        Assert.True(Find("Canvas/Panel/pn_pause").activeInHierarchy);
         var z = pair.position.z;
         var sprite = render.sprite;
         Host.Run(1);
@@ -290,11 +290,11 @@ public class GameTests
         Host.Run(0.6f);
         Click("Canvas/Panel/btn_pause");
         Click("Canvas/Panel/pn_pause/btn_home");
-        Assert.True(Find("Canvas/Splash").activeSelf);
+        Assert.True(Find("Canvas/Splash").activeInHierarchy);
         StartRun();
         Meet(1.2f);
         Click("Canvas/Panel/pn_fail/btn_home");
-        Assert.True(Find("Canvas/Splash").activeSelf);
+        Assert.True(Find("Canvas/Splash").activeInHierarchy);
     }
 
     [Fact]
