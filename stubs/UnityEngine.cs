@@ -527,11 +527,14 @@ namespace UnityEngine
 
     public class BoxCollider : Collider
     {
-        public Vector3 center, size = Vector3.one;
+        public Vector3 size = Vector3.one;
 
+        /// <summary>
+        /// Boxes of size around their objects' world positions.
+        /// </summary>
         internal bool Overlaps(BoxCollider other)
         {
-            Vector3 a = transform.position + center, b = other.transform.position + other.center;
+            Vector3 a = transform.position, b = other.transform.position;
             return Math.Abs(a.x - b.x) * 2 < size.x + other.size.x
                 && Math.Abs(a.y - b.y) * 2 < size.y + other.size.y
                 && Math.Abs(a.z - b.z) * 2 < size.z + other.size.z;
