@@ -1,4 +1,4 @@
-// Replacement for DOTween: the scale tween and OnComplete that game.cs calls, stepped once a frame
+// Replacement for DOTween: the scale tween and OnComplete that Game calls, stepped once a frame
 // by Time.deltaTime from an object of its own.
 using System;
 using System.Collections.Generic;

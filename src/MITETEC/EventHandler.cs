@@ -4,7 +4,7 @@ using UnityEngine.EventSystems;
 namespace MITETEC
 {
     /// <summary>
-    /// Hands a click on its object to OnClick; game.cs wires every button through it.
+    /// Hands a click on its object to OnClick; Game wires every button through it.
     /// </summary>
     public class EventHandler : MonoBehaviour, IPointerClickHandler
     {
