@@ -90,18 +90,3 @@ namespace DG.Tweening.Core
         }
     }
 }
-
-// Declared only so that game.cs's using directives compile; nothing in them is called.
-namespace DG.Tweening.Plugins.Core
-{
-    internal static class Declared
-    {
-    }
-}
-
-namespace DG.Tweening.Plugins.Options
-{
-    internal static class Declared
-    {
-    }
-}

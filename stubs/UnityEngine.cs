@@ -814,11 +814,3 @@ namespace UnityEngine.EventSystems
         void OnPointerClick(PointerEventData eventData);
     }
 }
-
-namespace UnityEngine.Events
-{
-    // Declared only so that game.cs's using directive compiles; nothing in it is called.
-    internal static class Declared
-    {
-    }
-}

@@ -1,18 +1,12 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
-using System.Reflection.Emit;
 
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
-using UnityEngine.Events;
 using UnityEngine.Advertisements;
 using Object = UnityEngine.Object;
 using DG.Tweening;
-using DG.Tweening.Core;
-using DG.Tweening.Plugins.Core;
-using DG.Tweening.Plugins.Options;
 
 namespace MITETEC
 {
