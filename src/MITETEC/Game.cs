@@ -286,12 +286,10 @@ namespace MITETEC
 			// When no ad can be shown, the callback is not invoked at all.
 			if (!Advertisement.IsReady() || Advertisement.isShowing)
 				return;
-			string myPlacementId = zoneid;
-
 			// Show with specific zone
 			ShowOptions options = new ShowOptions();
 			options.resultCallback = callback;
-			Advertisement.Show(myPlacementId, options);
+			Advertisement.Show(zoneid, options);
 		}
 
 		public void Restart(Vector3 pos)
@@ -639,9 +637,8 @@ namespace MITETEC
 			// of destroying it.
 			if (!m_named_cache.ContainsKey(cname))
 			{
-				var nls = new List<GameObject>();
-				m_named_cache[cname] = nls;
-				ls = nls;
+				ls = new List<GameObject>();
+				m_named_cache[cname] = ls;
 			}
 			else
 			{
@@ -699,9 +696,8 @@ namespace MITETEC
 			if (prefab == null)
 				return false;
 
-			var nls = new List<GameObject>();
-			m_named_cache[cname] = nls;
-			var ls = nls;
+			var ls = new List<GameObject>();
+			m_named_cache[cname] = ls;
 
 			for (var i = 0; i < count; i++)
 			{

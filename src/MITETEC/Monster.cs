@@ -80,10 +80,10 @@ namespace MITETEC
             Transform tf_left = transform.Find("left");
             Transform tf_right = transform.Find("right");
 
-            tf_left.transform.localPosition = tf_right.transform.localPosition = Vector3.zero;
-            tf_left.transform.localEulerAngles = Vector3.zero;
+            tf_left.localPosition = tf_right.localPosition = Vector3.zero;
+            tf_left.localEulerAngles = Vector3.zero;
             // The right side is restored to a fixed tilted pose rather than zero.
-            tf_right.transform.localEulerAngles = new Vector3(350, 0, 180);
+            tf_right.localEulerAngles = new Vector3(350, 0, 180);
         }
 
         // Update is called once per frame
