@@ -170,8 +170,8 @@ namespace MITETEC
 			// The player object is spawned once and reused on every restart.
 			if (m_player == null)
 			{
-				var playe = Spawn(name);
-				m_player = playe.AddComponent<Character>();
+				var player = Spawn(name);
+				m_player = player.AddComponent<Character>();
 				m_player.MoveSpeed = PlayerSpeed;
 			}
 
@@ -334,8 +334,8 @@ namespace MITETEC
 		{
 
 			// A score equal to the best is not a new record.
-			var b = CurScore > m_best;
-			if (b)
+			var newbest = CurScore > m_best;
+			if (newbest)
 			{
 				m_best = CurScore;
 				SaveRecord();
@@ -352,7 +352,7 @@ namespace MITETEC
 			showads.gameObject.SetActive(Advertisement.IsReady() && !m_adswatched);
 
 			var newrecord = m_pn_fail.transform.FindChild("new_record");
-			newrecord.gameObject.SetActive(b);
+			newrecord.gameObject.SetActive(newbest);
 
 			var scores = m_pn_fail.transform.FindChild("score");
 			var scoreback = m_pn_fail.transform.FindChild("score_back");
@@ -360,7 +360,7 @@ namespace MITETEC
 			scoreback.gameObject.GetComponent<Text>().text = CurScore.ToString();
 
 			var ps = transform.FindChild("Canvas/ps_celibrate").GetComponent<ParticleSystem>();
-			if (b)
+			if (newbest)
 				ps.Play();
 
 			StopBkground();
@@ -577,14 +577,14 @@ namespace MITETEC
 			// Otherwise it loads a single prefab. subpath must not be empty.
 			if (subpath[subpath.Length - 1] != '/')
 			{
-				var perfab = Resources.Load<GameObject>(PrefabRoot + subpath);
-				if (perfab != null)
+				var prefab = Resources.Load<GameObject>(PrefabRoot + subpath);
+				if (prefab != null)
 				{
-					m_prefabmap[subpath] = perfab;
+					m_prefabmap[subpath] = prefab;
 				}
 
 				// Returns how many prefabs were stored, so 0 means not found.
-				return perfab != null ? 1 : 0;
+				return prefab != null ? 1 : 0;
 			}
 
 			var loaded = Resources.LoadAll<GameObject>(PrefabRoot + subpath);

@@ -37,15 +37,15 @@ namespace MITETEC
             // by setting it again.
             set
             {
-                State states = m_curstate;
+                State prestate = m_curstate;
                 if (m_curstate != value)
                 {
                     m_curframe = 0;                    
                 }
                 m_curstate = value;
-                if (OnStateChange != null && states!=value)
+                if (OnStateChange != null && prestate!=value)
                 {
-                    OnStateChange(states, value);
+                    OnStateChange(prestate, value);
                 }               
             }
         }

@@ -5,7 +5,7 @@ namespace MITETEC
 
     public class SpritePool : MonoBehaviour
     {
-        private static SpritePool m_SpirteMgr;
+        private static SpritePool m_SpriteMgr;
 
         public List<Sprite> Sprites = new List<Sprite>();
         private Dictionary<string, Sprite> m_spritemap = new Dictionary<string, Sprite>();
@@ -14,11 +14,11 @@ namespace MITETEC
         {
             // The first lookup creates the shared pool, so Game.App must be ready before any frame
             // is drawn.
-            if (m_SpirteMgr == null)
+            if (m_SpriteMgr == null)
             {
-                m_SpirteMgr = Game.App.Spawn<SpritePool>("spritepool", false);
+                m_SpriteMgr = Game.App.Spawn<SpritePool>("spritepool", false);
             }
-            return m_SpirteMgr.Find(id);
+            return m_SpriteMgr.Find(id);
         }
 
         public Sprite Find(string id)
