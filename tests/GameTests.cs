@@ -11,7 +11,7 @@ using Xunit;
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 /// <summary>
-/// One test a job of ../shared/JOBS.md, through the scene that example/ builds, driven as a user
+/// One test a job of the game, through the scene that example/ builds, driven as a user
 /// drives it: clicks, the horizontal axis and frames.
 /// </summary>
 public class GameTests
