@@ -76,7 +76,8 @@ namespace MITETEC
 				// at 29, 59 and so on.
 				if (m_score > 0 && (m_score + 1) % HardLevel == 0)
 				{
-					m_roadflag.Play(0);				}
+					m_roadflag.Play(0);
+				}
 			}
 		}
 
@@ -201,7 +202,7 @@ namespace MITETEC
 			var btn_home = m_pn_fail.transform.FindChild("btn_home");
 			EventHandler.Get(btn_home.gameObject).OnClick = OnClickHome;
 
-			//pasued
+			//paused
 			m_pn_pause = pn_root.FindChild("pn_pause").gameObject;
 			var btn_resume = m_pn_pause.transform.FindChild("btn_resume");
 			EventHandler.Get(btn_resume.gameObject).OnClick = OnClickResume;
@@ -318,7 +319,8 @@ namespace MITETEC
 			if (m_adswatched)
 			{
 				m_pn_fail.SetActive(false);
-				Restart(m_player.transform.position);		}
+				Restart(m_player.transform.position);
+			}
 		}
 
 
