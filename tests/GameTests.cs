@@ -283,7 +283,7 @@ public class GameTests
     }
 
     [Fact]
-    public void HomeFromThePauseOrFailPanelShowsTheSplash()
+    public void HomeFromThePauseOrFailPanelShowsTheSplashAndAStartThereResetsDifficultyAndTheAd()
     {
         Launch();
         StartRun();
@@ -292,9 +292,16 @@ public class GameTests
         Click("Canvas/Panel/pn_pause/btn_home");
         Assert.True(Find("Canvas/Splash").activeInHierarchy);
         StartRun();
+        m_game.CurScore = 10;
+        Meet(1.2f);
+        Click("Canvas/Panel/pn_fail/btn_showad");
         Meet(1.2f);
         Click("Canvas/Panel/pn_fail/btn_home");
         Assert.True(Find("Canvas/Splash").activeInHierarchy);
+        StartRun();
+        Assert.Equal(10, m_game.SpawnSpeed);
+        Meet(1.2f);
+        Assert.True(Find("Canvas/Panel/pn_fail/btn_showad").activeInHierarchy);
     }
 
     [Fact]

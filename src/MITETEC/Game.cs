@@ -440,6 +440,8 @@ namespace MITETEC
 
 			//reset Score
 			CurScore = 0;
+			ResetHardLevel();
+			m_adswatched = false;
 
 
 			Restart(m_playerpos);
