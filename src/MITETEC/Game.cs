@@ -779,8 +779,8 @@ namespace MITETEC
 		{
 			var name = obj.name;
 
-			// An existing entry under the same name is kept.
-			if (!m_prefabmap.ContainsKey(name))
+			// An existing entry under the same name is kept unless replace is set.
+			if (replace || !m_prefabmap.ContainsKey(name))
 			{
 				m_prefabmap[name] = obj;
 			}
