@@ -314,7 +314,7 @@ namespace MITETEC
 		{
 			// Only a finished ad continues the run. The score is kept and the player resumes where
 			// they stopped. Setting m_adswatched hides the ad button on the next failure until a
-			// restart clears it.
+			// start or restart clears it.
 			m_adswatched = (result == ShowResult.Finished);
 			if (m_adswatched)
 			{
@@ -772,7 +772,7 @@ namespace MITETEC
 		}
 
 		/// <summary>
-		/// Add the specified prefab not allow replace.
+		/// Add the specified prefab; an existing one is replaced only when replace is set.
 		/// </summary>
 		/// <param name="obj">Prefab.</param>
 		public void AddPrefab(GameObject obj,bool replace = false)
